@@ -17,7 +17,7 @@ namespace TouchScreenFirmwareUpdateTool
 
         /// <summary>
         /// Byte layout of a version buffer: index 2 is major, 1 minor, 0 sub, and index 3 is
-        /// ignored by comparisons but still counted by SequenceEqual.
+        /// ignored by comparisons.
         /// </summary>
         public const int VER_SUB = 0; 
         public const int VER_MINOR = 1; 
@@ -118,8 +118,8 @@ namespace TouchScreenFirmwareUpdateTool
                 return VerCheckResult.Newer;
             }
 
-            // All four bytes are compared here, so a difference only in the unused byte gets past
-            // this check and ends in Newer.
+            // All four bytes are compared here; a difference only in the unused byte gets past
+            // this check and ends in Same below.
             if (Enumerable.SequenceEqual(currentVer, updatetVer))
             {
                 return VerCheckResult.Same;
@@ -149,15 +149,20 @@ namespace TouchScreenFirmwareUpdateTool
                 return VerCheckResult.Newer;
             }
 
-            // When major and minor match, a higher current sub gives Older; an equal or lower sub
-            // falls through to Newer.
+            // When major and minor match, a higher current sub gives Older, a lower one Newer.
             if (currentVer[TouchVersionManager.VER_SUB] 
                 > updatetVer[TouchVersionManager.VER_SUB])
             {
                 return VerCheckResult.Older;
             }
 
-            return VerCheckResult.Newer;
+            if (currentVer[TouchVersionManager.VER_SUB] 
+                < updatetVer[TouchVersionManager.VER_SUB])
+            {
+                return VerCheckResult.Newer;
+            }
+
+            return VerCheckResult.Same;
         }
 
 

@@ -54,8 +54,10 @@ namespace TouchScreenFirmwareUpdateTool.Tests
         [InlineData("05 02 02 00", "10 02 00 00", "05 02 01 00", "10 03 00 00", nameof(VerCheckResult.Newer))]
         // The panel's sub above the update's, the rest equal.
         [InlineData("06 02 01 00", "10 03 00 00", "05 02 01 00", "10 03 00 00", nameof(VerCheckResult.Older))]
+        // The update's sub above the panel's, the rest equal.
+        [InlineData("04 02 01 00", "10 03 00 00", "05 02 01 00", "10 03 00 00", nameof(VerCheckResult.Newer))]
         // A difference only in the unused byte.
-        [InlineData("05 02 01 01", "10 03 00 00", "05 02 01 00", "10 03 00 00", nameof(VerCheckResult.Newer))]
+        [InlineData("05 02 01 01", "10 03 00 00", "05 02 01 00", "10 03 00 00", nameof(VerCheckResult.Same))]
         // An update version of other than four bytes.
         [InlineData("05 02 01 00", "10 03 00 00", "05 02 01", "10 03 00 00", nameof(VerCheckResult.Newer))]
         public void ComparesThePanelsVersionsWithTheUpdates(string panelFirmVer, string panelBootVer, string updateFirmVer, string updateBootVer, string expected)
