@@ -27,7 +27,7 @@ namespace TouchScreenFirmwareUpdateTool
         /// <summary>
         /// Two uppercase hex digits per byte, e.g. 0x0A gives "0A".
         /// </summary>
-        public const string ZERO_PADING = "X2";
+        public const string ZERO_PADDING = "X2";
 
         public string CurrentFirmVerStr 
         {
@@ -103,7 +103,7 @@ namespace TouchScreenFirmwareUpdateTool
             IsTouchVerGet = GetVersion(CurrentFirmVer, CurrentBootVer);         
         }
 
-        VerCheckResult CompVersion(byte[] currentVer, byte[] updatetVer)
+        VerCheckResult CompVersion(byte[] currentVer, byte[] updateVer)
         {
             // An unreadable panel version is treated as needing the update.
             if (false == IsTouchVerGet)
@@ -112,7 +112,7 @@ namespace TouchScreenFirmwareUpdateTool
             }
             
             if ((currentVer.Length != TouchVersionManager.VER_BUF_SIZE)
-                ||  (updatetVer.Length != TouchVersionManager.VER_BUF_SIZE))
+                ||  (updateVer.Length != TouchVersionManager.VER_BUF_SIZE))
             {
                 //set result default return "new"
                 return VerCheckResult.Newer;
@@ -120,44 +120,44 @@ namespace TouchScreenFirmwareUpdateTool
 
             // All four bytes are compared here; a difference only in the unused byte gets past
             // this check and ends in Same below.
-            if (Enumerable.SequenceEqual(currentVer, updatetVer))
+            if (Enumerable.SequenceEqual(currentVer, updateVer))
             {
                 return VerCheckResult.Same;
             }
 
             if (currentVer[TouchVersionManager.VER_MAJOR] 
-                > updatetVer[TouchVersionManager.VER_MAJOR])
+                > updateVer[TouchVersionManager.VER_MAJOR])
             {
                 return VerCheckResult.Older;
             }
 
             if (currentVer[TouchVersionManager.VER_MAJOR] 
-                < updatetVer[TouchVersionManager.VER_MAJOR])
+                < updateVer[TouchVersionManager.VER_MAJOR])
             {
                 return VerCheckResult.Newer;
             }
 
             if (currentVer[TouchVersionManager.VER_MINOR] 
-                > updatetVer[TouchVersionManager.VER_MINOR])
+                > updateVer[TouchVersionManager.VER_MINOR])
             {
                 return VerCheckResult.Older;
             }
 
             if (currentVer[TouchVersionManager.VER_MINOR] 
-                < updatetVer[TouchVersionManager.VER_MINOR])
+                < updateVer[TouchVersionManager.VER_MINOR])
             {
                 return VerCheckResult.Newer;
             }
 
             // When major and minor match, a higher current sub gives Older, a lower one Newer.
             if (currentVer[TouchVersionManager.VER_SUB] 
-                > updatetVer[TouchVersionManager.VER_SUB])
+                > updateVer[TouchVersionManager.VER_SUB])
             {
                 return VerCheckResult.Older;
             }
 
             if (currentVer[TouchVersionManager.VER_SUB] 
-                < updatetVer[TouchVersionManager.VER_SUB])
+                < updateVer[TouchVersionManager.VER_SUB])
             {
                 return VerCheckResult.Newer;
             }
@@ -181,7 +181,7 @@ namespace TouchScreenFirmwareUpdateTool
             if ((CurrentFirmVer.Length != TouchVersionManager.VER_BUF_SIZE)
                 || (CurrentBootVer.Length != TouchVersionManager.VER_BUF_SIZE))
             {
-                return VerCheckResult.Newer;//current vervion verify fail
+                return VerCheckResult.Newer;//current version verify fail
             }
 
             // The update arrays come from the caller and are not checked for null; a length other
@@ -189,7 +189,7 @@ namespace TouchScreenFirmwareUpdateTool
             if ((UpdateFirmVer.Length != TouchVersionManager.VER_BUF_SIZE)
                 ||  (UpdateBootVer.Length != TouchVersionManager.VER_BUF_SIZE))
             {
-                return VerCheckResult.Newer;// update file verion verify failthen  we return nerwer 
+                return VerCheckResult.Newer;// update file version verify fail, then we return newer
             }
 
             VerCheckResult firmCheckRst = CompVersion(CurrentFirmVer, UpdateFirmVer);
@@ -214,14 +214,14 @@ namespace TouchScreenFirmwareUpdateTool
         string GetFirmVerString(byte[] firmVersion)
         {
             // Only the sub byte is shown, so firmware {0x05,0x02,0x01,0} displays as "05".
-            return firmVersion[TouchVersionManager.VER_SUB].ToString(TouchVersionManager.ZERO_PADING);
+            return firmVersion[TouchVersionManager.VER_SUB].ToString(TouchVersionManager.ZERO_PADDING);
         }
 
         string GetBootVerString(byte[] bootVersion)
         {
             // Minor followed by sub, so boot {0x10,0x03,0,0} displays as "0310".
-            return bootVersion[TouchVersionManager.VER_MINOR].ToString(TouchVersionManager.ZERO_PADING) 
-                    + bootVersion[TouchVersionManager.VER_SUB].ToString(TouchVersionManager.ZERO_PADING);
+            return bootVersion[TouchVersionManager.VER_MINOR].ToString(TouchVersionManager.ZERO_PADDING) 
+                    + bootVersion[TouchVersionManager.VER_SUB].ToString(TouchVersionManager.ZERO_PADDING);
         }
     }
 }
