@@ -22,13 +22,13 @@ namespace TouchScreenFirmwareUpdateTool
 
         private bool CheckHighSpeedUsbEnable()
         {
-            System.Management.ManagementObjectSearcher q = null;
-            System.Management.ManagementObjectCollection v = null;
+            System.Management.ManagementObjectSearcher searcher = null;
+            System.Management.ManagementObjectCollection results = null;
 
-            q = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_USBControllerDevice");
-            v = q.Get();
+            searcher = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_USBControllerDevice");
+            results = searcher.Get();
             string strDependent = "";
-            foreach (System.Management.ManagementObject o in v)
+            foreach (System.Management.ManagementObject o in results)
             {
                 // Both sides must match: the device with VID 8087/PID 0024 and a controller with
                 // VEN 8086/DEV 1E26. Only the first such pair is used.
@@ -44,9 +44,9 @@ namespace TouchScreenFirmwareUpdateTool
             {
                 return false;
             }
-            q = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_PNPEntity");
-            v = q.Get();
-            foreach (System.Management.ManagementObject o in v)
+            searcher = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_PNPEntity");
+            results = searcher.Get();
+            foreach (System.Management.ManagementObject o in results)
             {
                 // Dependent holds a WMI object path, so it is matched against __PATH of each PnP
                 // entity rather than against a device ID.
@@ -72,12 +72,12 @@ namespace TouchScreenFirmwareUpdateTool
         }
         private bool CheckSuperSpeedUsbEnable()
         {
-            System.Management.ManagementObjectSearcher q = null;
-            System.Management.ManagementObjectCollection v = null;
+            System.Management.ManagementObjectSearcher searcher = null;
+            System.Management.ManagementObjectCollection results = null;
 
-            q = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_PNPEntity");
-            v = q.Get();
-            foreach (System.Management.ManagementObject o in v)
+            searcher = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_PNPEntity");
+            results = searcher.Get();
+            foreach (System.Management.ManagementObject o in results)
             {
                 if (o["HardwareID"] != null)
                 {
